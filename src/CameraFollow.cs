@@ -1,0 +1,24 @@
+using UnityEngine;
+
+/// <summary>
+/// Follows the player in x and y only; z of -10 keeps the camera in front of the 2D sprites.
+/// </summary>
+public class CameraFollow : MonoBehaviour
+{
+    GameObject _player;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        _player = GameObject.FindGameObjectWithTag("Player");
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        float f = _player.transform.position.x;
+        float f2 = _player.transform.position.y;
+        Vector3 v3 = new Vector3(f, f2, -10);
+        transform.position = v3;
+    }
+}
