@@ -5,6 +5,7 @@ public class RaceHUD : MonoBehaviour
 {
     public TextMeshProUGUI lapText;
     public TextMeshProUGUI timeText;
+    public TextMeshProUGUI placeText;
 
     GameManager gameManager;
     LapCounter playerLapCounter;
@@ -48,7 +49,7 @@ public class RaceHUD : MonoBehaviour
         lapText.text =
             $"Lap: {playerLapCounter.lapCount}/" +
             $"{gameManager.totalLaps}";
-        GetPlayerPlace();
+        placeText.text = $"Place: {Ordinal(GetPlayerPlace())}";
     }
 
     /// <summary>

@@ -131,9 +131,8 @@ public class TerriyController : MonoBehaviour
         Vector2 forwardVelocity = transform.up * Vector2.Dot(rb.velocity, transform.up);
         Vector2 rightVelocity = transform.right * Vector2.Dot(rb.velocity, transform.right);
 
-        // Grip 0.95 keeps 95% of sideways velocity each step. Only the primary back key selects
-        // brakeGrip; the alternative key keeps normal grip.
-        float gripFactor = Input.GetKey(moveBackKey) ? brakeGrip : grip;
+        // Grip 0.95 keeps 95% of sideways velocity each step. Either back key selects brakeGrip.
+        float gripFactor = Input.GetKey(moveBackKey) || Input.GetKey(moveBackKeyAlt) ? brakeGrip : grip;
 
         rb.velocity = forwardVelocity + rightVelocity * gripFactor;
     }
