@@ -13,7 +13,7 @@ namespace UnityEngine
 {
     public static class Host
     {
-        public const float frameTime = 1f / 60;
+        const float frameTime = 1f / 60;
         public static bool quitRequested { get; internal set; }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -134,8 +134,9 @@ namespace UnityEngine
 
         internal static void Send(Component component, string message, params object[] args)
         {
+            if (!(component is MonoBehaviour)) return;
             MethodInfo method = component.GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (!(component is MonoBehaviour) || method == null) return;
+            if (method == null) return;
             try { method.Invoke(component, args); }
             catch (TargetInvocationException e) { Report(e.InnerException); }
         }
