@@ -184,8 +184,7 @@ public static class Program
         List<WaypointNode> nodes = new List<WaypointNode>();
         foreach (float angle in new[] { 0f, 45, 90, 135, 180, 205, 225, 270, 315 })
         {
-            WaypointNode node = new GameObject("Waypoint " + angle).AddComponent<WaypointNode>();
-            node.transform.parent = route.transform;
+            WaypointNode node = Child<WaypointNode>(route.transform, "Waypoint " + angle);
             node.transform.position = OnTrack(angle, angle == 205 ? TrackRadius - 8 : TrackRadius);
             nodes.Add(node);
         }
@@ -241,11 +240,16 @@ public static class Program
 
     static Canvas Canvas(string name) => new GameObject(name).AddComponent<Canvas>();
 
+    static T Child<T>(Transform parent, string name) where T : Component, new()
+    {
+        GameObject o = new GameObject(name);
+        o.transform.parent = parent;
+        return o.AddComponent<T>();
+    }
+
     static TextMeshProUGUI Text(GameObject canvas, string text)
     {
-        GameObject o = new GameObject("Text");
-        o.transform.parent = canvas.transform;
-        TextMeshProUGUI label = o.AddComponent<TextMeshProUGUI>();
+        TextMeshProUGUI label = Child<TextMeshProUGUI>(canvas.transform, "Text");
         label.text = text;
         return label;
     }
@@ -253,9 +257,7 @@ public static class Program
     static Slider Slider(Canvas options, string label, float value)
     {
         Text(options.gameObject, label);
-        GameObject o = new GameObject(label + " slider");
-        o.transform.parent = options.transform;
-        Slider slider = o.AddComponent<Slider>();
+        Slider slider = Child<Slider>(options.transform, label + " slider");
         slider.value = value;
         return slider;
     }

@@ -188,8 +188,10 @@ namespace UnityEngine
         /// <summary>Moves the bodies, then sends OnTriggerEnter2D to both sides of each overlap that begins.</summary>
         static void Simulate()
         {
-            foreach (Rigidbody2D body in Find<Rigidbody2D>().ToList())
+            List<Rigidbody2D> bodies = Find<Rigidbody2D>().ToList();
+            foreach (Rigidbody2D body in bodies)
                 body.Step(Time.fixedDeltaTime);
+            HashSet<GameObject> moving = bodies.Select(body => body.gameObject).ToHashSet();
 
             List<Collider2D> colliders = Find<Collider2D>().ToList();
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
@@ -197,7 +199,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if (a.GetComponent<Rigidbody2D>() == null && b.GetComponent<Rigidbody2D>() == null) continue;
+                    if (!moving.Contains(a.gameObject) && !moving.Contains(b.gameObject)) continue;
                     Vector3 pa = a.transform.position, pb = b.transform.position;
                     if (Math.Abs(pa.x - pb.x) * 2 >= a.size.x + b.size.x || Math.Abs(pa.y - pb.y) * 2 >= a.size.y + b.size.y) continue;
                     now.Add((a, b));
