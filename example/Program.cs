@@ -100,6 +100,9 @@ public static class Program
         Canvas options = Canvas("Options");
         options.enabled = false;
         GameSettings settings = new GameObject("GameSettings").AddComponent<GameSettings>();
+        // The scene's values for the computer bears: up to speed 15 they keep to the round track.
+        settings.aiAcceleration = 15;
+        settings.maxAISpeed = 15;
         settings.playerAccelSlider = Slider(options, "Player acceleration", settings.playerAcceleration);
         settings.playerMaxSpeedSlider = Slider(options, "Player max speed", settings.maxPlayerSpeed);
         settings.playerTurnSpeedSlider = Slider(options, "Player turn speed", settings.playerTurnSpeed);

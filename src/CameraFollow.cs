@@ -16,6 +16,9 @@ public class CameraFollow : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        // A destroyed player bear is replaced, so the camera looks for the new one.
+        if (_player == null) _player = GameObject.FindGameObjectWithTag("Player");
+        if (_player == null) return;
         float f = _player.transform.position.x;
         float f2 = _player.transform.position.y;
         Vector3 v3 = new Vector3(f, f2, -10);

@@ -119,6 +119,9 @@ public class GameManager : MonoBehaviour
         // stopped theirs.
         yield return new WaitForSeconds(delay);
 
+        // A car destroyed during the race stays listed beside the one made in its place, so only
+        // live cars are placed.
+        cars.RemoveAll(car => car == null);
         // Sort cars by placement
         cars.Sort((a, b) =>
         {

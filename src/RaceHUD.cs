@@ -15,7 +15,8 @@ public class RaceHUD : MonoBehaviour
     {
         gameManager = FindObjectOfType<GameManager>();
 
-        // Takes the first LapCounter marked isPlayer; if there is none, Update does nothing.
+        // Takes the first LapCounter marked isPlayer; while there is none, Update looks again and
+        // does nothing else.
         LapCounter[] counters = FindObjectsOfType<LapCounter>();
         foreach (LapCounter c in counters)
         {
@@ -31,7 +32,8 @@ public class RaceHUD : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-
+        // A destroyed player bear is replaced, so the new one's lap counter is looked up.
+        if (playerLapCounter == null) Start();
         if (playerLapCounter == null || gameManager == null)
             return;
 

@@ -82,9 +82,8 @@ public class TopDownCarController : MonoBehaviour
         Vector2 forwardVelocity = transform.up * Vector2.Dot(carRigidbody2D.velocity, transform.up);
         Vector2 rightVelocity = transform.right * Vector2.Dot(carRigidbody2D.velocity, transform.right);
 
-        // Sideways velocity is dropped completely, and forward velocity is scaled by driftFactor
-        // each step.
-        carRigidbody2D.velocity = forwardVelocity * driftFactor;
+        // Forward velocity is kept, and sideways velocity is scaled by driftFactor each step.
+        carRigidbody2D.velocity = forwardVelocity + rightVelocity * driftFactor;
     }
 
     /// <summary>

@@ -24,8 +24,8 @@ public class TrackObject : MonoBehaviour
     {
         if (other.CompareTag("AICar"))
         {
-            // Every effect except Destroy sets isImmune itself, so this check is what blocks a
-            // second hazard while one is running.
+            // Every effect sets isImmune itself, so this check is what blocks a second hazard
+            // while one is running.
             if (!other.gameObject.GetComponent<TopDownCarController>().isImmune)
             {
                 if (!affectedObjects.Contains(other.gameObject))
@@ -88,6 +88,7 @@ public class TrackObject : MonoBehaviour
         if (target.gameObject.tag == "AICar")
         {
             var controller = target.GetComponent<TopDownCarController>();
+            controller.isImmune = true;
             // Lap progress is reset before the fade, so the car counts as starting over for the
             // whole fade.
             controller.accelerationFactor = 0f;
@@ -114,6 +115,7 @@ public class TrackObject : MonoBehaviour
         {
             var controller = target.GetComponent<TerriyController>();
 
+            controller.isImmune = true;
             controller.acceleration = 0f;
             // The player keeps 20% of its current velocity while it fades.
             controller.rb.velocity *= 0.2f;

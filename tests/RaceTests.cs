@@ -43,10 +43,14 @@ public class RaceTests
     public void OptionsSlidersReachTheBearsInTheRace()
     {
         Play("slide playerAccelSlider 4", "slide playerMaxSpeedSlider 6", "slide playerTurnSpeedSlider 90",
-             "slide aiAccelSlider 50", "slide aiMaxSpeedSlider 40", "click StartGame 1");
+             "slide aiAccelSlider 10", "slide aiMaxSpeedSlider 12", "click StartGame 1");
         TerriyController player = Find<TerriyController>();
         Assert.Equal((4f, 6f, 90f), (player.acceleration, player.maxSpeed, player.steeringSpeed));
-        Assert.All(ComputerBears(), bear => Assert.Equal((50f, 40f), (bear.accelerationFactor, bear.maxSpeed)));
+        Assert.All(ComputerBears(), bear => Assert.Equal((10f, 12f), (bear.accelerationFactor, bear.maxSpeed)));
+
+        // Two seconds after Go! the computer bears run at their max speed.
+        Host.Run(420);
+        Assert.All(ComputerBears(), bear => Assert.InRange(bear.GetComponent<Rigidbody2D>().velocity.magnitude, 11.5f, 12.5f));
     }
 
     [Fact]
@@ -95,6 +99,9 @@ public class RaceTests
     public void FirstBearToTotalLapsEndsTheRaceWithThePlayersPlace()
     {
         Play("click StartGame 1", "300");
+        // Bears destroyed and made again are placed once.
+        UnityEngine.Object.Destroy(Find<TerriyController>().gameObject);
+        UnityEngine.Object.Destroy(ComputerBears()[0].gameObject);
         GameManager manager = Find<GameManager>();
         for (int i = 0; i < 3000 && FindAll<LapCounter>().All(c => c.lapCount < manager.totalLaps); i++)
             Host.Run(1);
@@ -161,9 +168,9 @@ public class RaceTests
 
         TopDownCarController bear = ComputerBears()[0];
         Touch(bear, TrackObject.ObjectType.ChangeSpeed);
-        Assert.Equal((32.5f, true), (bear.accelerationFactor, bear.isImmune));
+        Assert.Equal((7.5f, true), (bear.accelerationFactor, bear.isImmune));
         Host.Run(100);
-        Assert.Equal((65f, false), (bear.accelerationFactor, bear.isImmune));
+        Assert.Equal((15f, false), (bear.accelerationFactor, bear.isImmune));
         Touch(bear, TrackObject.ObjectType.Freeze);
         Assert.Equal(0f, bear.accelerationFactor);
     }
@@ -173,6 +180,7 @@ public class RaceTests
     {
         Play("click StartGame 1", "300");
         TerriyController player = Find<TerriyController>();
+        player.transform.position = new Vector3(40, 40, 0);
         UnityEngine.Object.Destroy(player.gameObject);
         UnityEngine.Object.Destroy(ComputerBears()[0].gameObject);
         Host.Run(2);
@@ -180,6 +188,13 @@ public class RaceTests
         Assert.NotSame(player, again);
         Assert.Equal(player.startPosition, again.transform.position);
         Assert.Equal(3, ComputerBears().Length);
+
+        // The camera and the HUD follow the new player bear.
+        Host.Run(1);
+        Vector3 camera = Find<CameraFollow>().transform.position;
+        Assert.Equal((again.transform.position.x, again.transform.position.y), (camera.x, camera.y));
+        Assert.StartsWith("Time: 00:00.", Find<RaceHUD>().timeText.text);
+        Assert.DoesNotContain("Exception", output.ToString());
     }
 
     [Fact]
@@ -192,7 +207,7 @@ public class RaceTests
 
         WaypointNode[] nodes = FindAll<WaypointNode>();
         List<WaypointNode>[] passed = bears.Select(_ => new List<WaypointNode>()).ToArray();
-        for (int frame = 0; frame < 400; frame++)
+        for (int frame = 0; frame < 700; frame++)
         {
             Host.Run(1);
             for (int i = 0; i < bears.Length; i++)

@@ -169,7 +169,11 @@ namespace UnityEngine
             foreach (GameObject gone in destroyed)
             {
                 gone.transform.parent?.children.Remove(gone.transform);
-                foreach (GameObject o in Tree(gone)) objects.Remove(o);
+                foreach (GameObject o in Tree(gone))
+                {
+                    objects.Remove(o);
+                    o.gone = true;
+                }
             }
             destroyed.Clear();
             if (sceneToLoad is int index)

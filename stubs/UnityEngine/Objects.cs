@@ -27,6 +27,14 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object => Host.Find<T>().ToArray();
         public static T[] FindObjectsByType<T>(FindObjectsSortMode sortMode) where T : Object => FindObjectsOfType<T>();
         public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
+
+        /// <summary>A destroyed object equals null, as in Unity.</summary>
+        public static bool operator ==(Object a, Object b) => Gone(a) ? Gone(b) : !Gone(b) && ReferenceEquals(a, b);
+        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override bool Equals(object other) => base.Equals(other);
+        public override int GetHashCode() => base.GetHashCode();
+        static bool Gone(Object o) => o is null || o.destroyed;
+        internal virtual bool destroyed => false;
     }
 
     public enum FindObjectsSortMode { None, InstanceID }
@@ -36,8 +44,9 @@ namespace UnityEngine
         public string tag = "Untagged";
         public readonly Transform transform;
         internal readonly List<Component> components = new List<Component>();
-        internal bool keep;
+        internal bool keep, gone;
         readonly bool inScene;
+        internal override bool destroyed => gone;
 
         /// <summary>A prefab is held by the scene's scripts but is not in the scene itself.</summary>
         public GameObject(string name, bool prefab = false)
@@ -65,6 +74,7 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public string tag => gameObject.tag;
+        internal override bool destroyed => gameObject.gone;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public bool CompareTag(string tag) => gameObject.tag == tag;
