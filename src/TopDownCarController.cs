@@ -42,7 +42,7 @@ public class TopDownCarController : MonoBehaviour
     private void FixedUpdate()
     {
         ApplyEngineForce();
-        KilllOrthogonalVelocity();
+        KillOrthogonalVelocity();
         ApplySteering();
     }
 
@@ -77,7 +77,7 @@ public class TopDownCarController : MonoBehaviour
         carRigidbody2D.MoveRotation(rotationAngle);
     }
 
-    private void KilllOrthogonalVelocity()
+    private void KillOrthogonalVelocity()
     {
         Vector2 forwardVelocity = transform.up * Vector2.Dot(carRigidbody2D.velocity, transform.up);
         Vector2 rightVelocity = transform.right * Vector2.Dot(carRigidbody2D.velocity, transform.right);
