@@ -19,9 +19,6 @@ public class CameraFollow : MonoBehaviour
         // A destroyed player bear is replaced, so the camera looks for the new one.
         if (_player == null) _player = GameObject.FindGameObjectWithTag("Player");
         if (_player == null) return;
-        float f = _player.transform.position.x;
-        float f2 = _player.transform.position.y;
-        Vector3 v3 = new Vector3(f, f2, -10);
-        transform.position = v3;
+        transform.position = new Vector3(_player.transform.position.x, _player.transform.position.y, -10);
     }
 }

@@ -59,7 +59,7 @@ public class TerriyController : MonoBehaviour
         startPosition = transform.position;
         colorBears = FindObjectOfType<ColorBears>();
         thisBearsColor = colorBears.playerColor;
-        base.gameObject.GetComponent<SpriteRenderer>().material.color = thisBearsColor;
+        gameObject.GetComponent<SpriteRenderer>().material.color = thisBearsColor;
     }
 
     private void Update()

@@ -60,7 +60,7 @@ public class TopDownCarController : MonoBehaviour
             carRigidbody2D.drag = Mathf.Lerp(carRigidbody2D.drag, 3f, Time.fixedDeltaTime * 3);
         else carRigidbody2D.drag = 0;   
 
-        Vector2 engineForceVector = (Vector2)transform.up * acceleratorInput * accelerationFactor;
+        Vector2 engineForceVector = transform.up * acceleratorInput * accelerationFactor;
         carRigidbody2D.AddForce(engineForceVector, ForceMode2D.Force);
     }
 
