@@ -11,8 +11,8 @@ public class MissingBearSpawner : MonoBehaviour
         // At most one bear is added per frame, so refilling several takes several frames.
         if (this.transform.childCount < numberOfBears)
         {
-            GameObject thing = Instantiate(bearPrebab, placeToSpawn.position, Quaternion.identity);
-            thing.transform.parent = this.transform;
+            GameObject bear = Instantiate(bearPrebab, placeToSpawn.position, Quaternion.identity);
+            bear.transform.parent = this.transform;
         }
     }
 }
